@@ -11,9 +11,9 @@ namespace WindowsFormsApplication1
         SerialPort comport = new SerialPort();
 
 
-        public layer1()
+        public layer1(layer2 layer2)
         {
-
+            this.layer2 = layer2;
         }
         public void opencomport(string portname)
         {

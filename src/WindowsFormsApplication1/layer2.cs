@@ -6,10 +6,11 @@ namespace WindowsFormsApplication1
     class layer2
     {
         Form1 form1;
-        layer1 layer1 = new layer1();
-        public layer2()
+        layer1 layer1;
+        public layer2(Form1 form1)
         {
-
+            this.form1 = form1;
+            layer1 = new layer1(this);
         }
 
         public string[] getports()
@@ -19,6 +20,10 @@ namespace WindowsFormsApplication1
         public void opencomport(string portname)
         {
             layer1.opencomport(portname);
+        }
+        public void closecomport()
+        {
+            layer1.closecomport();
         }
 
         public void sendbytearray(int control, int adress, int data)
