@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using WindowsFormsApplication1;
@@ -30,7 +29,6 @@ public class Tests : IDisposable
     public void Dispose()
     {
         form.Dispose();
-        device.Close();
         socat.Kill();
     }
 
@@ -69,9 +67,9 @@ public class Tests : IDisposable
     public void send_puts_the_nibble_frame_on_the_line()
     {
         open();
-        find<NumericUpDown>("control").Value = 1;
-        find<NumericUpDown>("adress").Value = 0x12345678;
-        find<NumericUpDown>("data").Value = unchecked((int)0x9ABCDEF0);
+        find<NumericUpDown>("control").Text = "1";
+        find<NumericUpDown>("adress").Text = 0x12345678.ToString();
+        find<NumericUpDown>("data").Text = unchecked((int)0x9ABCDEF0).ToString();
         find<Button>("send").PerformClick();
         Assert.Equal(new byte[] { 0x10, 1, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 0, 0x20, 0 }, read(20));
     }
@@ -81,7 +79,7 @@ public class Tests : IDisposable
     {
         open();
         sendline("hello");
-        Assert.Equal("hello\n", Encoding.ASCII.GetString(read(6)));
+        Assert.Equal("hello", device.ReadLine());
     }
 
     [Fact]
@@ -104,6 +102,6 @@ public class Tests : IDisposable
         Assert.Throws<InvalidOperationException>(() => sendline("x"));
         open();
         sendline("x");
-        Assert.Equal("x\n", Encoding.ASCII.GetString(read(2)));
+        Assert.Equal("x", device.ReadLine());
     }
 }

@@ -8,6 +8,7 @@ namespace WindowsFormsApplication1
         static void Main()
         {
             Application.EnableVisualStyles();
+            Application.ThreadException += (sender, e) => MessageBox.Show(e.Exception.Message);
             Application.Run(new Form1());
         }
     }
