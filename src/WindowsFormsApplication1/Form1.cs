@@ -15,7 +15,7 @@ namespace WindowsFormsApplication1
         public Form1()
         {
             layer2 = new layer2(this);
-            Size = new System.Drawing.Size(600, 360);
+            Size = new System.Drawing.Size(840, 360);
             ports.Items.AddRange(layer2.getports());
             FlowLayoutPanel panel = new FlowLayoutPanel { Dock = DockStyle.Fill };
             panel.Controls.AddRange(new Control[] {
