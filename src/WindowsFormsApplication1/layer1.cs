@@ -21,6 +21,7 @@ namespace WindowsFormsApplication1
             comport.BaudRate = 9600;
             comport.PortName = portname;
             comport.ReadTimeout = 200;
+            comport.DataReceived -= comport_DataReceived;
             comport.DataReceived += new SerialDataReceivedEventHandler(comport_DataReceived);
             comport.Open();
         }
