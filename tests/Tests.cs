@@ -86,11 +86,14 @@ public class Tests : IDisposable
     public void received_frame_reaches_the_window()
     {
         open();
-        device.Write(Enumerable.Range(0, 20).Select(i => (byte)(i * 13)).ToArray(), 0, 20);
-        Thread.Sleep(200);
         object layer2 = form.GetType().GetField("layer2", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         object layer1 = layer2.GetType().GetField("layer1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(layer2);
-        layer1.GetType().GetMethod("comport_DataReceived").Invoke(layer1, new object[] { null, null });
+        for (int i = 0; i < 20; i += 10)
+        {
+            device.Write(Enumerable.Range(0, 20).Select(n => (byte)(n * 13)).ToArray(), i, 10);
+            Thread.Sleep(200);
+            layer1.GetType().GetMethod("comport_DataReceived").Invoke(layer1, new object[] { null, null });
+        }
         Assert.Equal("00 0D 1A 27 34 41 4E 5B 68 75 82 8F 9C A9 B6 C3 D0 DD EA F7", find<TextBox>("received").Text.Trim());
     }
 

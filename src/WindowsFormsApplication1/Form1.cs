@@ -21,7 +21,6 @@ namespace WindowsFormsApplication1
             panel.Controls.AddRange(new Control[] {
                 ports, button("open", "Open", () => layer2.opencomport(ports.Text)), button("close", "Close", layer2.closecomport),
                 label("Control"), control, label("Address"), adress, label("Data"), data,
-                // Text: Mono's NumericUpDown can miss typed input in Value
                 button("send", "Send", () => layer2.sendbytearray(int.Parse(control.Text), int.Parse(adress.Text), int.Parse(data.Text))),
                 line, button("sendline", "Send line", () => layer2.sendstring(line.Text)), received });
             Controls.Add(panel);

@@ -7,7 +7,6 @@ namespace WindowsFormsApplication1
         [STAThread]
         static void Main()
         {
-            Application.EnableVisualStyles();
             Application.ThreadException += (sender, e) => MessageBox.Show(e.Exception.Message);
             Application.Run(new Form1());
         }

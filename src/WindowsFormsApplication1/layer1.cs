@@ -27,6 +27,8 @@ namespace WindowsFormsApplication1
         }
         public void comport_DataReceived(Object sender, SerialDataReceivedEventArgs e)
         {
+            if (comport.BytesToRead < 20)
+                return;
            byte[] rx=new byte[20];
             comport.Read(rx, 0, 20);       
             layer2.setreceived(rx);
