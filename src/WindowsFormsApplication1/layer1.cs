@@ -40,8 +40,7 @@ namespace WindowsFormsApplication1
         } 
         public string[] getports()
         {
-            string[] list = SerialPort.GetPortNames();
-            return list;
+            return SerialPort.GetPortNames();
         }
 
 
@@ -121,7 +120,6 @@ namespace WindowsFormsApplication1
         }
         public char[] getreceivedbytearray()
         {
-            char[] rx = new char[20];
             char[] temp = new char[20];
             comport.Read(temp, 0, 20);
             return temp;
