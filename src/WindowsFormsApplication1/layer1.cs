@@ -47,67 +47,66 @@ namespace WindowsFormsApplication1
         public void sendbytearray(byte[] tx)
         {           
             byte[] output=new byte[20];
-            byte[] sendtemp = tx;
-             output[0] = sendtemp[0];
+             output[0] = tx[0];
              output[0] >>= 4;
              output[0] = (byte)(output[0] | 0b00010000);
 
-             output[1] = sendtemp[0];
+             output[1] = tx[0];
              output[1]= (byte)(output[1]& 0b00001111);
 
-             output[2] = sendtemp[1];
+             output[2] = tx[1];
              output[2] >>= 4;
 
-             output[3] = sendtemp[1];
+             output[3] = tx[1];
              output[3] = (byte)(output[3] & 0b00001111);
 
-             output[4] = sendtemp[2];
+             output[4] = tx[2];
              output[4] >>= 4;
 
-             output[5] = sendtemp[2];
+             output[5] = tx[2];
              output[5] = (byte)(output[5] & 0b00001111);
 
-             output[6] = sendtemp[3];
+             output[6] = tx[3];
              output[6] >>= 4;
 
-             output[7] = sendtemp[3];
+             output[7] = tx[3];
              output[7] = (byte)(output[7] & 0b00001111);
 
-             output[8] = sendtemp[4];
+             output[8] = tx[4];
              output[8] >>= 4;
 
-             output[9] = sendtemp[4];
+             output[9] = tx[4];
              output[9] = (byte)(output[9] & 0b00001111);
 
-             output[10] = sendtemp[5];
+             output[10] = tx[5];
              output[10]>>= 4;
 
-             output[11] = sendtemp[5];
+             output[11] = tx[5];
              output[11] = (byte)(output[11] & 0b00001111);             
 
-             output[12] = sendtemp[6];
+             output[12] = tx[6];
              output[12]>>= 4;
 
-             output[13] = sendtemp[6];
+             output[13] = tx[6];
              output[13] = (byte)(output[13] & 0b00001111);                   
              
-             output[14] = sendtemp[7];
+             output[14] = tx[7];
              output[14] >>= 4;
 
-             output[15] = sendtemp[7];
+             output[15] = tx[7];
              output[15] = (byte)(output[15] & 0b00001111);
 
-             output[16] = sendtemp[8];
+             output[16] = tx[8];
              output[16] >>= 4;
 
-             output[17] = sendtemp[8];
+             output[17] = tx[8];
              output[17] = (byte)(output[17] & 0b00001111);
 
-             output[18] = sendtemp[9];
+             output[18] = tx[9];
              output[18] >>= 4;
              output[18] = (byte)(output[18] | 0b00100000);
 
-             output[19] = sendtemp[9];
+             output[19] = tx[9];
              output[19] = (byte)(output[19] & 0b00001111);
 
 
