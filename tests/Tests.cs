@@ -88,9 +88,10 @@ public class Tests : IDisposable
         open();
         object layer2 = form.GetType().GetField("layer2", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         object layer1 = layer2.GetType().GetField("layer1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(layer2);
+        byte[] frame = Enumerable.Range(0, 20).Select(n => (byte)(n * 13)).ToArray();
         for (int i = 0; i < 20; i += 10)
         {
-            device.Write(Enumerable.Range(0, 20).Select(n => (byte)(n * 13)).ToArray(), i, 10);
+            device.Write(frame, i, 10);
             Thread.Sleep(200);
             layer1.GetType().GetMethod("comport_DataReceived").Invoke(layer1, new object[] { null, null });
         }
